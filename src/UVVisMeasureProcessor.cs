@@ -147,13 +147,13 @@ namespace Pegasus.Client.Modules.UvVis
 
         public override void PrintData()
         {
-            // First throws when the list holds no sample, and this runs before the empty check
-            // below. The time of the earliest sample is used.
+            // The time of the earliest sample is used; with no sample it is null and the empty
+            // check below returns.
             var endTime = ViewModel
                 .SpectralDataList
                 .OrderBy(m => m.MeasurementTime)
-                .First(m => m.IsSample)
-                .MeasurementTime;
+                .FirstOrDefault(m => m.IsSample)
+                ?.MeasurementTime;
 
             // The "g" format follows the current culture, so the experiment name on the report
             // changes with the locale.

@@ -501,7 +501,7 @@ namespace Pegasus.Client.Modules.UvVis
             }
 
             string json = (string)blobDic["WorkflowArgs"];
-            var workflowArgs = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(json);
+            var workflowArgs = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(TypeSerializer.DeserializeFromString<string>(json));
             if (workflowArgs == null)
             {
                 return;
