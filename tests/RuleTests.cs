@@ -15,69 +15,56 @@ namespace Pegasus.Client.Tests
     /// <summary>
     /// The rules and error paths the jobs rest on.
     /// </summary>
-    public class RuleTests
+    public class RuleTests : ScreenTests
     {
         [Fact]
         public void RowsStopAtFortyAndWhileMeasuring()
         {
-            using (var screen = new UvVisScreen().Open())
-            {
-                screen.AddWavelengths(new double[39]);
-                Assert.True(screen.ViewModel.AddNewWavelengthCommand.CanExecute(null));
-                screen.ViewModel.InstrumentMeasureStatus = InstrumentMeasureStatus.Measuring;
-                Assert.False(screen.ViewModel.AddNewWavelengthCommand.CanExecute(null));
-                screen.ViewModel.InstrumentMeasureStatus = InstrumentMeasureStatus.Idle;
-                screen.AddWavelengths(0);
-                Assert.False(screen.ViewModel.AddNewWavelengthCommand.CanExecute(null));
-            }
+            Screen.AddWavelengths(new double[39]);
+            Assert.True(ViewModel.AddNewWavelengthCommand.CanExecute(null));
+            ViewModel.InstrumentMeasureStatus = InstrumentMeasureStatus.Measuring;
+            Assert.False(ViewModel.AddNewWavelengthCommand.CanExecute(null));
+            ViewModel.InstrumentMeasureStatus = InstrumentMeasureStatus.Idle;
+            Screen.AddWavelengths(0);
+            Assert.False(ViewModel.AddNewWavelengthCommand.CanExecute(null));
         }
 
         [Fact]
         public void InvalidRowAmongValidOnesEmptiesListAndBlocksMeasure()
         {
-            using (var screen = new UvVisScreen().Open())
-            {
-                screen.Blank();
-                screen.AddWavelengths(220, 900, 260);
+            Screen.Blank();
+            Screen.AddWavelengths(220, 900, 260);
 
-                Assert.False(screen.ViewModel.IsWavelengthValid);
-                Assert.Empty(screen.ViewModel.WavelengthValues);
-                Assert.Equal(string.Format(Strings.EnterWavelengthRange, 190, 850), screen.ViewModel.HeaderViewModel.MeasureSampleToolTip);
-                Assert.False(screen.ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
+            Assert.False(ViewModel.IsWavelengthValid);
+            Assert.Empty(ViewModel.WavelengthValues);
+            Assert.Equal(string.Format(Strings.EnterWavelengthRange, 190, 850), ViewModel.HeaderViewModel.MeasureSampleToolTip);
+            Assert.False(ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
 
-                screen.ViewModel.Wavelengths[1].TbValue = 850;
+            ViewModel.Wavelengths[1].TbValue = 850;
 
-                Assert.Equal(new double[] { 220, 850, 260 }, screen.ViewModel.WavelengthValues);
-                Assert.True(screen.ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
-            }
+            Assert.Equal(new double[] { 220, 850, 260 }, ViewModel.WavelengthValues);
+            Assert.True(ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
         }
 
         [Fact]
         public void PrintWithOnlyABlankWritesNothing()
         {
-            using (var screen = new UvVisScreen().Open())
-            {
-                screen.Blank();
-                screen.ViewModel.HeaderViewModel.PrintCommand.Execute(null);
+            Screen.Blank();
+            ViewModel.HeaderViewModel.PrintCommand.Execute(null);
 
-                Assert.Empty(screen.Reports());
-            }
+            Assert.Empty(Screen.Reports());
         }
 
         [Fact]
         public void FailingProgressEventIsLoggedNotThrown()
         {
-            using (var screen = new UvVisScreen())
-            {
-                var log = new LogCapture();
-                screen.Bootstrapper.Container.Resolve<ILoggerFactory>().AddProvider(log);
-                screen.Open();
+            var log = new LogCapture();
+            Screen.Bootstrapper.Container.Resolve<ILoggerFactory>().AddProvider(log);
 
-                screen.Bootstrapper.Container.Resolve<IEventAggregator>().GetEvent<SampleMeasurementProgressEvent>().Publish(new EmptyProgressEvent());
+            Screen.Bootstrapper.Container.Resolve<IEventAggregator>().GetEvent<SampleMeasurementProgressEvent>().Publish(new EmptyProgressEvent());
 
-                Assert.Contains(log.Messages, i => i.Contains("Object reference"));
-                Assert.Empty(screen.ViewModel.SpectralDataList);
-            }
+            Assert.Contains(log.Messages, i => i.Contains("Object reference"));
+            Assert.Empty(ViewModel.SpectralDataList);
         }
 
         private class EmptyProgressEvent : ISampleMeasurementProgressEvent

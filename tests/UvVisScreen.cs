@@ -65,6 +65,15 @@ namespace Pegasus.Client.Tests
 
         public void Measure() => ViewModel.HeaderViewModel.MeasureCommand.Execute(null);
 
+        /// <summary>
+        /// The absorbance of a measurement's spectrum at a wavelength, rounded to 3 decimals.
+        /// </summary>
+        public double AbsorbanceAt(int measurement, double wavelength)
+        {
+            var spectrum = ViewModel.AppProcessor.MeasurementTOs[measurement].Spectrum;
+            return Math.Round(spectrum.Absorbances[Array.IndexOf(spectrum.Wavelengths, wavelength)], 3);
+        }
+
         public string[] Reports() => Directory.GetFiles(ReportFolder);
 
         public void Dispose()
@@ -74,5 +83,17 @@ namespace Pegasus.Client.Tests
                 Directory.Delete(Folder, true);
             }
         }
+    }
+
+    /// <summary>
+    /// Gives each test a screen of its own, opened for a new experiment.
+    /// </summary>
+    public abstract class ScreenTests : IDisposable
+    {
+        internal UvVisScreen Screen { get; } = new UvVisScreen().Open();
+
+        internal UvVisMeasureViewModel ViewModel => Screen.ViewModel;
+
+        public void Dispose() => Screen.Dispose();
     }
 }
