@@ -4,18 +4,15 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DataVectorOperations;
 using Pegasus.Client.Core.ViewObjects;
-using Prism.Mvvm;
 
 namespace Pegasus.Client.Modules.AppBase
 {
     /// <summary>
     /// The spectra chart: the series of the selected rows.
     /// </summary>
-    public class ChartViewModel : BindableBase
+    public class ChartViewModel
     {
         private readonly IEnumerable<UvVisSpectralData> _rows;
-
-        private bool _isOverlayMode;
 
         public ChartViewModel(IEnumerable<UvVisSpectralData> rows)
         {
@@ -25,11 +22,7 @@ namespace Pegasus.Client.Modules.AppBase
         /// <summary>
         /// In overlay mode a new measurement is drawn over the ones shown.
         /// </summary>
-        public bool IsOverlayMode
-        {
-            get => _isOverlayMode;
-            set => SetProperty(ref _isOverlayMode, value);
-        }
+        public bool IsOverlayMode { get; set; }
 
         public ObservableCollection<Guid> SelectedSpectralRowIds { get; } = new ObservableCollection<Guid>();
 
