@@ -22,12 +22,7 @@ namespace Prism.Regions
     /// </summary>
     public class NavigationContext
     {
-        public NavigationContext(NavigationParameters parameters = null)
-        {
-            Parameters = parameters ?? new NavigationParameters();
-        }
-
-        public NavigationParameters Parameters { get; }
+        public NavigationParameters Parameters { get; } = new NavigationParameters();
     }
 
     public interface INavigationAware
