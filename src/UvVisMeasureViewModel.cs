@@ -85,12 +85,11 @@ namespace Pegasus.Client.Modules.UvVis
                     IsAutoPathlengthChecked = false;
                 }
 
-                // Turning the option off while an invalid value is entered restores 220. The field
-                // is set directly so the validity flag and the command refresh are not triggered
-                // again.
+                // Turning the option off while an invalid value is entered restores 220 and its
+                // validity; the change is raised even when 220 was kept, so the text box shows it.
                 if (!value && !IsAnalyticalWavelengthValid)
                 {
-                    _analyticalWavelength = 220;
+                    AnalyticalWavelength = 220;
                     RaisePropertyChanged(nameof(AnalyticalWavelength));
                 }
             }
@@ -150,11 +149,11 @@ namespace Pegasus.Client.Modules.UvVis
             {
                 SetProperty(ref _isBaselineCorrectionChecked, value);
 
-                // Turning baseline correction off while an invalid value is entered restores 750,
-                // writing the field directly as with the analytical wavelength.
+                // Turning baseline correction off while an invalid value is entered restores 750
+                // and its validity, as with the analytical wavelength.
                 if (!value && !IsBaselineWavelengthValid)
                 {
-                    _baseLineCorrectionWavelength = 750;
+                    BaseLineCorrectionWavelength = 750;
                     RaisePropertyChanged(nameof(BaseLineCorrectionWavelength));
                 }
             }
@@ -467,13 +466,18 @@ namespace Pegasus.Client.Modules.UvVis
             Task.Run(async () =>
                 {
                     await Task.Delay(800);
-                    // Wavelengths are cast to int, truncating any fraction, so 254.7 is saved as
-                    // 254.
-                    UpdateBlobData(WavelengthValues.Select(i => (int)i).ToList());
-                    // The flag is cleared only after the write finishes, so another change made
-                    // while UpdateBlobData(List<int>) runs starts no second write until the next
-                    // edit.
-                    _isUpdatingBlobData = false;
+                    try
+                    {
+                        // Wavelengths are cast to int, truncating any fraction, so 254.7 is saved
+                        // as 254. The write runs on the window's thread, which edits the lists.
+                        Core.Infrastructure.Extensions.RunOnUI(() => UpdateBlobData(WavelengthValues.Select(i => (int)i).ToList()));
+                    }
+                    finally
+                    {
+                        // The flag is cleared once the write ends, failed or not, so another change
+                        // made while it runs starts no second write until the next edit.
+                        _isUpdatingBlobData = false;
+                    }
                 })
                 ;
         }

@@ -57,12 +57,14 @@ namespace Pegasus.Client.Tests
             Assert.False(ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
             ViewModel.IsAnalyticalWavelengthChecked = false;
             Assert.Equal(220, ViewModel.AnalyticalWavelength);
+            ViewModel.IsAnalyticalWavelengthChecked = true;
 
             ViewModel.IsBaselineCorrectionChecked = true;
             ViewModel.BaseLineCorrectionWavelength = 100;
             Assert.False(ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
             ViewModel.IsBaselineCorrectionChecked = false;
             Assert.Equal(750, ViewModel.BaseLineCorrectionWavelength);
+            ViewModel.IsBaselineCorrectionChecked = true;
             Assert.True(ViewModel.HeaderViewModel.MeasureCommand.CanExecute(null));
         }
 
@@ -98,9 +100,13 @@ namespace Pegasus.Client.Tests
             Screen.Blank();
             Screen.Measure();
             var columns = ViewModel.DynamicColumnSource;
+            var data = Path.Combine(Screen.Folder, "Data");
 
+            // The first write fails while the data folder is out of reach; the next one still runs.
+            Directory.Move(data, data + "_");
             ViewModel.ToggleCheckColumnCommand.Execute(columns[1]);
             Thread.Sleep(1200);
+            Directory.Move(data + "_", data);
             ViewModel.ToggleCheckColumnCommand.Execute(columns[2]);
             Thread.Sleep(1200);
 
