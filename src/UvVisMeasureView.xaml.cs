@@ -119,21 +119,21 @@ namespace Pegasus.Client.Modules.UvVis
         {
             var textBox = (TextBox)sender;
             var expression = textBox.GetBindingExpression(TextBox.TextProperty);
-            // Empty, non-numeric or zero text all parse to 0, which clears both the value and Hz
-            // of the container.
-            int.TryParse(textBox.Text, out var comboValue);
-            if (comboValue != 0)
+            // Empty, non-numeric or zero text all parse to 0, which clears both the value and
+            // Nanometers of the container.
+            int.TryParse(textBox.Text, out var wavelength);
+            if (wavelength != 0)
             {
                 // The cast gives null when the binding source is not a WavelengthContainer, and
                 // the assignment would then throw.
-                var photoWavelengthContainerContext = expression.ResolvedSource as WavelengthContainer;
-                photoWavelengthContainerContext.TbValue = comboValue;
+                var wavelengthContainer = expression.ResolvedSource as WavelengthContainer;
+                wavelengthContainer.TbValue = wavelength;
             }
             else
             {
-                var photoWavelengthContainerContext = expression.ResolvedSource as WavelengthContainer;
-                photoWavelengthContainerContext.TbValue = null;
-                photoWavelengthContainerContext.Hz = null;
+                var wavelengthContainer = expression.ResolvedSource as WavelengthContainer;
+                wavelengthContainer.TbValue = null;
+                wavelengthContainer.Nanometers = null;
             }
         }
 

@@ -324,7 +324,7 @@ namespace Pegasus.Client.Modules.UvVis
                 // Rows are added on the UI thread because the collection is bound to the view.
                 Wavelengths.AddRange(lastSpectralData.UvVisWavelength.Select(i => new WavelengthContainer()
                 {
-                    Hz = i,
+                    Nanometers = i,
                 }));
 
                 UpdateWavelengthSettingsByMeasurementData();
@@ -338,14 +338,14 @@ namespace Pegasus.Client.Modules.UvVis
 
             foreach (WavelengthContainer wavelength in Wavelengths)
             {
-                // A row counts only when it has both a resolved value (Hz) and entered text
-                // (TbValue) in the valid range; rows that are empty or still unresolved add
+                // A row counts only when it has both a resolved value (Nanometers) and entered
+                // text (TbValue) in the valid range; rows that are empty or still unresolved add
                 // nothing and do not mark the list invalid.
-                if (wavelength.Hz != null && wavelength.TbValue != null && wavelength.TbValue.Value.IsValidWavelength())
+                if (wavelength.Nanometers != null && wavelength.TbValue != null && wavelength.TbValue.Value.IsValidWavelength())
                 {
-                    WavelengthValues.Add(wavelength.Hz.Value);
+                    WavelengthValues.Add(wavelength.Nanometers.Value);
                 }
-                else if (wavelength.Hz == null && wavelength.TbValue != null)
+                else if (wavelength.Nanometers == null && wavelength.TbValue != null)
                 {
                     // A single out-of-range entry empties the whole list and stops the scan, so no
                     // partial list is saved while any entry is invalid.
@@ -357,7 +357,7 @@ namespace Pegasus.Client.Modules.UvVis
                         break;
                     }
                 }
-                else if (wavelength.Hz != null && wavelength.TbValue != null)
+                else if (wavelength.Nanometers != null && wavelength.TbValue != null)
                 {
                     if (!wavelength.TbValue.Value.IsValidWavelength())
                     {
@@ -385,9 +385,9 @@ namespace Pegasus.Client.Modules.UvVis
 
                     foreach (var wavelength in Wavelengths)
                     {
-                        if (wavelength.Hz != null && wavelength.TbValue != null && wavelength.TbValue.Value.IsValidWavelength())
+                        if (wavelength.Nanometers != null && wavelength.TbValue != null && wavelength.TbValue.Value.IsValidWavelength())
                         {
-                            VectorTools.ExtractElement(item.DataVector, wavelength.Hz.Value, out absorb);
+                            VectorTools.ExtractElement(item.DataVector, wavelength.Nanometers.Value, out absorb);
                             // Absorbance is rounded to three decimals, e.g. 0.12345 becomes 0.123.
                             item.UvVisAbsorbance.Add(Math.Round(absorb, 3));
                         }

@@ -173,7 +173,7 @@ namespace Pegasus.Client.Tests
             using (var past = ReopenMeasuredRun())
             {
                 Assert.Equal(new[] { false, true }, past.ViewModel.SpectralDataList.Select(i => i.IsSample));
-                Assert.Equal(new double?[] { 220, 260 }, past.ViewModel.Wavelengths.Select(i => i.Hz));
+                Assert.Equal(new double?[] { 220, 260 }, past.ViewModel.Wavelengths.Select(i => i.Nanometers));
                 Assert.Equal(new[] { true, false, false, true }, past.ViewModel.DynamicColumnSource.Select(i => i.IsChecked));
                 Assert.Equal(new double?[] { past.AbsorbanceAt(1, 220), past.AbsorbanceAt(1, 260) }, past.ViewModel.SpectralDataList[1].UvVisAbsorbance);
             }

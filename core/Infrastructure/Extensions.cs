@@ -43,7 +43,7 @@ namespace Pegasus.Client.Core.Infrastructure
         /// </summary>
         public static List<double> ToValueList(this IEnumerable<WavelengthContainer> wavelengths)
         {
-            return wavelengths.Where(i => i.Hz.HasValue && i.Hz.Value.IsValidWavelength()).Select(i => i.Hz.Value).ToList();
+            return wavelengths.Where(i => i.Nanometers.HasValue && i.Nanometers.Value.IsValidWavelength()).Select(i => i.Nanometers.Value).ToList();
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Pegasus.Client.Core.ViewObjects
     /// </summary>
     public class WavelengthContainer : BindableBase
     {
-        private double? _hz;
+        private double? _nanometers;
 
         private double? _tbValue;
 
@@ -17,12 +17,12 @@ namespace Pegasus.Client.Core.ViewObjects
         /// <summary>
         /// The wavelength in nm.
         /// </summary>
-        public double? Hz
+        public double? Nanometers
         {
-            get => _hz;
+            get => _nanometers;
             set
             {
-                if (SetProperty(ref _hz, value))
+                if (SetProperty(ref _nanometers, value))
                 {
                     TbValue = value;
                 }
@@ -39,7 +39,7 @@ namespace Pegasus.Client.Core.ViewObjects
             {
                 if (SetProperty(ref _tbValue, value))
                 {
-                    Hz = value;
+                    Nanometers = value;
                 }
             }
         }
