@@ -111,7 +111,7 @@ namespace Pegasus.Client.Modules.UvVis
                 BaseLineCorrectionWavelength = ConcreteViewModel.BaseLineCorrectionWavelength,
                 BeamPath = this.HeaderViewModel.Location,
                 CuvettePathLength = (int)ConfigurationData.PathlengthChoice,
-                DynamicColumns = ConcreteViewModel.DynamicColumnSource.Where(i => i.IsChecked == true).Select(i => i.ColumnName).ToList()
+                DynamicColumns = ConcreteViewModel.DynamicColumnSource.Where(i => i.IsChecked).Select(i => i.ColumnName).ToList()
             };
             // The wavelength list is appended after the initializer runs, as WaveLengthList takes
             // no assignment there.
@@ -142,7 +142,7 @@ namespace Pegasus.Client.Modules.UvVis
 
         protected override List<UvVisSpectralData> GetSpectralDataList(MeasurementTO measurementTo)
         {
-            return new List<UvVisSpectralData>() { measurementTo.ToUvVisSpectralData()} ;
+            return new List<UvVisSpectralData>() { measurementTo.ToUvVisSpectralData() };
         }
 
         public override void PrintData()
@@ -160,7 +160,7 @@ namespace Pegasus.Client.Modules.UvVis
             var experimentName = $"{HeaderViewModel.ExperimentName} {endTime:g}";
 
             //Only want to print samples
-            var  measurementTOs = MeasurementTOs
+            var measurementTOs = MeasurementTOs
                 .Where(i => i.MeasurementType != "Blank")
                 .Select(i =>
                 {

@@ -349,7 +349,7 @@ namespace Pegasus.Client.Modules.UvVis
                 {
                     // A single out-of-range entry empties the whole list and stops the scan, so no
                     // partial list is saved while any entry is invalid.
-                    if (!((double)wavelength.TbValue).IsValidWavelength())
+                    if (!wavelength.TbValue.Value.IsValidWavelength())
                     {
                         isValid = false;
                         WavelengthValues.Clear();
@@ -372,8 +372,6 @@ namespace Pegasus.Client.Modules.UvVis
             // Setting this refreshes the measure and blank commands and the tooltips.
             IsWavelengthValid = isValid;
 
-            double absorb;
-
             // Absorbance is rebuilt for every sample row with one slot per entered wavelength,
             // null where the entry is not usable, so columns stay aligned with the wavelength
             // rows.
@@ -387,7 +385,7 @@ namespace Pegasus.Client.Modules.UvVis
                     {
                         if (wavelength.Nanometers != null && wavelength.TbValue != null && wavelength.TbValue.Value.IsValidWavelength())
                         {
-                            VectorTools.ExtractElement(item.DataVector, wavelength.Nanometers.Value, out absorb);
+                            VectorTools.ExtractElement(item.DataVector, wavelength.Nanometers.Value, out double absorb);
                             // Absorbance is rounded to three decimals, e.g. 0.12345 becomes 0.123.
                             item.UvVisAbsorbance.Add(Math.Round(absorb, 3));
                         }
@@ -478,8 +476,7 @@ namespace Pegasus.Client.Modules.UvVis
                         // made while it runs starts no second write until the next edit.
                         _isUpdatingBlobData = false;
                     }
-                })
-                ;
+                });
         }
 
         public void UpdateBlobData(List<int> wavelengthList)
@@ -529,19 +526,19 @@ namespace Pegasus.Client.Modules.UvVis
                 isChanged = true;
             }
 
-            List<string> dc = DynamicColumnSource.Where(i => i.IsChecked).Select(i => i.ColumnName).ToList();
+            List<string> checkedColumns = DynamicColumnSource.Where(i => i.IsChecked).Select(i => i.ColumnName).ToList();
 
             if (workflowArgs.ContainsKey("DynamicColumns"))
             {
-                if (!TypeSerializer.DeserializeFromString<string[]>(workflowArgs["DynamicColumns"]).SequenceEqual(dc))
+                if (!TypeSerializer.DeserializeFromString<string[]>(workflowArgs["DynamicColumns"]).SequenceEqual(checkedColumns))
                 {
-                    workflowArgs["DynamicColumns"] = TypeSerializer.SerializeToString(dc);
+                    workflowArgs["DynamicColumns"] = TypeSerializer.SerializeToString(checkedColumns);
                     isChanged = true;
                 }
             }
             else
             {
-                workflowArgs.Add("DynamicColumns", TypeSerializer.SerializeToString(dc));
+                workflowArgs.Add("DynamicColumns", TypeSerializer.SerializeToString(checkedColumns));
                 isChanged = true;
             }
 
